@@ -149,6 +149,7 @@ namespace XpsPrint
 				
 				// Closing the form ends Application.Run; the write started through the background
 				// worker's completion handler must already have happened by this point.
+				Enabled = true;	// Mono ignores Close() on a disabled form
 				Close();
 			}
 		}

@@ -92,14 +92,8 @@ namespace XpsPrint
 			}
         }
 
-		/// <summary>
-		/// Turns both debug and message output on at every call, so after any info line all later
-		/// errors are written to the log and shown in a box.
-		/// </summary>
 		public static void outMessage( string message )
 		{
-			fOutDebug = true;
-			fOutMsg = true;
 			if( fOutDebug )
 			{
 				writeMsg( message );
