@@ -73,30 +73,13 @@ namespace System.Printing
 		public OutputQuality? OutputQuality { get { return Get<OutputQuality>(); } set { Set( value ); } }
 		public PageOrientation? PageOrientation { get { return Get<PageOrientation>(); } set { Set( value ); } }
 		public Duplexing? Duplexing { get { return Get<Duplexing>(); } set { Set( value ); } }
-		public int? PageScalingFactor { get { return Get<int>(); } set { Set( value ); } }
+		public int? PageScalingFactor { set { Set( value ); } }
 		public InputBin? InputBin { get { return Get<InputBin>(); } set { Set( value ); } }
 		public Stapling? Stapling { get { return Get<Stapling>(); } set { Set( value ); } }
 		public Collation? Collation { get { return Get<Collation>(); } set { Set( value ); } }
 
-		public PageResolution PageResolution
-		{
-			get
-			{
-				PageQualitativeResolution? resolution = Get<PageQualitativeResolution>();
-				return resolution == null ? null : new PageResolution( resolution.Value );
-			}
-			set { Set( value ); }
-		}
-
-		public PageMediaSize PageMediaSize
-		{
-			get
-			{
-				PageMediaSizeName? size = Get<PageMediaSizeName>();
-				return size == null ? null : new PageMediaSize( size.Value );
-			}
-			set { Set( value ); }
-		}
+		public PageResolution PageResolution { set { Set( value ); } }
+		public PageMediaSize PageMediaSize { set { Set( value ); } }
 
 		public MemoryStream GetXmlStream()
 		{
@@ -127,6 +110,9 @@ namespace System.Printing
 			return name.Substring( name.IndexOf( ':' ) + 1 );
 		}
 
+		/// <summary>
+		/// The option of an enum-valued feature, or null when the ticket does not set it.
+		/// </summary>
 		T? Get<T>( [CallerMemberName] string feature = null ) where T : struct
 		{
 			string option;
@@ -134,8 +120,7 @@ namespace System.Printing
 			{
 				return null;
 			}
-			return typeof( T ).IsEnum ? (T)Enum.Parse( typeof( T ), option )
-			                          : (T)Convert.ChangeType( option, typeof( T ), CultureInfo.InvariantCulture );
+			return (T)Enum.Parse( typeof( T ), option );
 		}
 
 		void Set( object value, [CallerMemberName] string feature = null )
