@@ -147,8 +147,8 @@ namespace XpsPrint
 					xpsDoc.Close();
 				}
 				
-				// Closing the form ends Application.Run; the write started through the background
-				// worker's completion handler must already have happened by this point.
+				// Closing the form ends Application.Run; the write done through the background
+				// worker's completion handler has already happened by this point.
 				Enabled = true;	// Mono ignores Close() on a disabled form
 				Close();
 			}
@@ -236,8 +236,8 @@ namespace XpsPrint
 			throw new Exception( "起動引数が不正です。[" + arg + "]" );
 		}
 		/// <summary>
-		/// Prepares the default ticket and the per-page handler, fixes the spool name, then hands
-		/// the actual Write to the background worker's completion callback.
+		/// Prepares the default ticket and the per-page handler, fixes the spool name, then runs
+		/// the actual Write through the background worker's completion handler.
 		/// </summary>
 		private void fixedDocPrint()	//印刷処理
 		{
@@ -268,9 +268,9 @@ namespace XpsPrint
 //2010/07/08	2.3.0	backgroundWorker address etc
 			backgroundWorker1.RunWorkerCompleted += 
 		       new RunWorkerCompletedEventHandler( backgroundWorker1_RunWorkerCompleted );
-		    // The worker has no DoWork handler, so RunWorkerCompleted runs back on the UI thread
-		    // almost at once and Write runs there.
-		    backgroundWorker1.RunWorkerAsync();
+		    // The handler is called here rather than posted by RunWorkerAsync, so Write runs before
+		    // Form1_Shown closes the document and the form, and its errors reach that catch.
+		    backgroundWorker1_RunWorkerCompleted( backgroundWorker1, null );
 
 		}
 

@@ -41,16 +41,18 @@ namespace System.Windows.Documents.Serialization
 namespace System.Windows.Documents
 {
 	/// <summary>
-	/// Keeps the part names of the sequence, its documents and their pages, so that it can be
-	/// written after its package is closed.
+	/// Keeps the part names of the sequence, its documents and their pages; the pages are read from
+	/// the package when the sequence is written, so it must still be open then.
 	/// </summary>
 	public class FixedDocumentSequence
 	{
+		internal readonly Package Package;
 		internal readonly string PartName;
 		internal readonly List<KeyValuePair<string, List<string>>> Documents = new List<KeyValuePair<string, List<string>>>();
 
-		internal FixedDocumentSequence( string partName )
+		internal FixedDocumentSequence( Package package, string partName )
 		{
+			Package = package;
 			PartName = partName;
 		}
 
@@ -76,7 +78,7 @@ namespace System.Windows.Xps.Packaging
 			foreach( PackageRelationship relationship in package.GetRelationshipsByType( FixedRepresentation ) )
 			{
 				Uri sequenceUri = PackUriHelper.ResolvePartUri( new Uri( "/", UriKind.Relative ), relationship.TargetUri );
-				FixedDocumentSequence sequence = new FixedDocumentSequence( sequenceUri.ToString() );
+				FixedDocumentSequence sequence = new FixedDocumentSequence( package, sequenceUri.ToString() );
 				foreach( Uri documentUri in References( sequenceUri, "DocumentReference" ) )
 				{
 					List<string> pages = References( documentUri, "PageContent" ).ConvertAll( page => page.ToString() );
@@ -126,7 +128,8 @@ namespace System.Windows.Xps
 		public event WritingPrintTicketRequiredEventHandler WritingPrintTicketRequired;
 
 		/// <summary>
-		/// Asks for the sequence's ticket, then each document's and each page's, and spools the job.
+		/// Asks for the sequence's ticket, then each document's and each page's, reading each page's
+		/// markup from the package after its ticket, and spools the job.
 		/// </summary>
 		public void Write( FixedDocumentSequence fixedDocumentSequence, PrintTicket printTicket )
 		{
@@ -138,6 +141,10 @@ namespace System.Windows.Xps
 				foreach( string page in document.Value )
 				{
 					tickets.Add( Ticket( PrintTicketLevel.FixedPagePrintTicket, page, null ) );
+					using( Stream markup = fixedDocumentSequence.Package.GetPart( new Uri( page, UriKind.Relative ) ).GetStream( FileMode.Open, FileAccess.Read ) )
+					{
+						new XmlDocument().Load( markup );
+					}
 				}
 			}
 			queue.Spool( fixedDocumentSequence.Name, tickets );

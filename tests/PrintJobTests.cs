@@ -122,7 +122,7 @@ namespace XpsPrint.Tests
 		}
 
 		[Fact]
-		public void BadArgumentsEndWithTheirStageCodeAndSpoolNothing()
+		public void BadArgumentsAndABinderMissingAPageEndWithTheirStageCodeAndSpoolNothing()
 		{
 			Run tooFew = Start( "XpsTest", Sample );
 			Assert.Equal( -1101 & 0xFF, tooFew.ExitCode );
@@ -131,6 +131,18 @@ namespace XpsPrint.Tests
 			Run unknownOption = Start( "XpsTest", Sample, "", "/x" );
 			Assert.Equal( -1200 & 0xFF, unknownOption.ExitCode );
 			Assert.Empty( unknownOption.SpoolFiles );
+
+			// Write fails on the missing page, inside the print stage's own error handling.
+			string withoutPage = Path.Combine( Path.GetTempPath(), Guid.NewGuid().ToString( "N" ) + ".xps" );
+			File.Copy( Sample, withoutPage );
+			using( ZipArchive zip = ZipFile.Open( withoutPage, ZipArchiveMode.Update ) )
+			{
+				zip.GetEntry( "Documents/1/Pages/2.fpage" ).Delete();
+			}
+			Run missingPage = Start( "XpsTest", withoutPage, "" );
+			File.Delete( withoutPage );
+			Assert.Equal( -6200 & 0xFF, missingPage.ExitCode );
+			Assert.Empty( missingPage.SpoolFiles );
 		}
 
 		[Fact]
