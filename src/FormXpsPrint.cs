@@ -540,7 +540,7 @@ namespace XpsPrint
 		}
 
 		
-		System.Printing.PrintTicket GetPrintTicketFromPrinter(System.Printing.PrintQueue printQueue)
+		PrintTicket GetPrintTicketFromPrinter(PrintQueue printQueue)
 		{
 			PrintQueue queue = null;
 			if (printQueue == null)
@@ -550,7 +550,7 @@ namespace XpsPrint
 				System.Collections.IEnumerator enumerator = queuesOnLocalServer.GetEnumerator();
 				if (enumerator.MoveNext())
 				{
-					queue = (System.Printing.PrintQueue) enumerator.Current;
+					queue = (PrintQueue) enumerator.Current;
 				}
 				else
 				{
@@ -561,19 +561,19 @@ namespace XpsPrint
 			{
 				queue = printQueue;
 			}
-			System.Printing.PrintTicket ticket = queue.DefaultPrintTicket;
-			System.Printing.PrintCapabilities printCapabilities = queue.GetPrintCapabilities();
-			if (printCapabilities.CollationCapability.Contains(System.Printing.Collation.Collated))
+			PrintTicket ticket = queue.DefaultPrintTicket;
+			PrintCapabilities printCapabilities = queue.GetPrintCapabilities();
+			if (printCapabilities.CollationCapability.Contains(Collation.Collated))
 			{
-				ticket.Collation = new Nullable<Collation>(System.Printing.Collation.Collated);
+				ticket.Collation = Collation.Collated;
 			}
-			if (printCapabilities.DuplexingCapability.Contains(System.Printing.Duplexing.TwoSidedLongEdge))
+			if (printCapabilities.DuplexingCapability.Contains(Duplexing.TwoSidedLongEdge))
 			{
-				ticket.Duplexing = new Nullable<Duplexing>(System.Printing.Duplexing.TwoSidedLongEdge);
+				ticket.Duplexing = Duplexing.TwoSidedLongEdge;
 			}
-			if (printCapabilities.StaplingCapability.Contains(System.Printing.Stapling.StapleDualLeft))
+			if (printCapabilities.StaplingCapability.Contains(Stapling.StapleDualLeft))
 			{
-				ticket.Stapling = new Nullable<Stapling>(System.Printing.Stapling.StapleDualLeft);
+				ticket.Stapling = Stapling.StapleDualLeft;
 			}
 			return ticket;
 		}
