@@ -634,15 +634,13 @@ namespace XpsPrint
 			// The stream is rewound so the PrintTicket constructor reads from the start.
 			stream.Position = 0;
 	
-			PrintTicket newTicket = new PrintTicket( stream );
-			return newTicket;
+			return new PrintTicket( stream );
         }
         private void CheckSpoolName()
         {
-			string strTempName = XpsDocumentName;
 		    // Keeps only ASCII letters and digits, hiragana, katakana and CJK ideographs; e.g.
 		    // "Report-01 (2)" becomes "Report012".
-		    XpsDocumentName = Regex.Replace( strTempName, @"[^0-9a-zA-Z\u3040-\u309F\u30A0-\u30FF\u4E00-\u9FFF]", "", RegexOptions.Singleline );
+		    XpsDocumentName = Regex.Replace( XpsDocumentName, @"[^0-9a-zA-Z\u3040-\u309F\u30A0-\u30FF\u4E00-\u9FFF]", "", RegexOptions.Singleline );
 
 		    if( XpsDocumentName.Equals( string.Empty ) )
 		    {
