@@ -100,9 +100,6 @@ namespace XpsPrint
 			}
 		}
 
-		/// <summary>
-		/// Unlike the string overload, this writes only when debug output is already on.
-		/// </summary>
 		public static void outMessage( Exception ex )
 		{
 			if( fOutDebug )
